@@ -1,0 +1,9 @@
+namespace DwarfManager.Data
+{
+    public class Language
+    {
+        #region Fields
+        private string name;
+        #endregion
+    }
+}
