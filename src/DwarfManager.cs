@@ -197,6 +197,8 @@ namespace DwarfManager
 		{
             foreach (ProcessThread thread in this.process.Threads)
 			{
+				// Mono lists another process's threads as null entries; there is nothing to suspend.
+				if (thread == null) { continue; }
 				// 2 is THREAD_SUSPEND_RESUME, the only access right needed here.
 				IntPtr hThread = OpenThread(2, false, thread.Id);
 				if (hThread == IntPtr.Zero) { throw new Exception("Could not open thread! (Error: " + GetLastError() + ")"); }
@@ -210,6 +212,8 @@ namespace DwarfManager
 		{
 			foreach (ProcessThread thread in this.process.Threads) 
 			{
+				// Mono lists another process's threads as null entries; there is nothing to resume.
+				if (thread == null) { continue; }
 				IntPtr hThread = OpenThread(2, false, thread.Id);
 				if (hThread == IntPtr.Zero) { throw new Exception("Could not open thread! (Error: " + GetLastError() + ")"); }
 				
