@@ -309,7 +309,7 @@ namespace DwarfManager
 
 		private string GetLine()
 		{
-			int count = Line-1;
+			int count = Line;
 
 			TextReader tr = null;
 			string currentLine = string.Empty;
