@@ -138,13 +138,12 @@ static void put_vector(uint32_t address, const uint32_t *items, int count)
 	put32(address + 0x0C, start + count * 4);
 }
 
-/* Copies a string's text out of the arena, following the buffer pointer from capacity 16 up. */
+/* Copies a string's text out of the arena; all its strings are inline (capacity 15). */
 static void get_string(uint32_t address, char *text)
 {
-	uint32_t length = get32(address + 0x14), buffer = address + 0x04;
-	if (get32(address + 0x18) >= 16) buffer = get32(buffer);
+	uint32_t length = get32(address + 0x14);
 	if (length > 63) length = 63;
-	memcpy(text, at(buffer), length);
+	memcpy(text, at(address + 0x04), length);
 	text[length] = 0;
 }
 

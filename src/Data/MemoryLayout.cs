@@ -92,15 +92,20 @@ namespace DwarfManager.Data
         [XmlIgnore]
         public int NumericCheckSum
         {
-            get
-            {
-                int numericValue = 0;
-                // "0x1A2B" is read as hex; anything else is read as decimal; text that parses as
-                // neither gives 0. A null CheckSum throws here.
-                if (this.checkSum.StartsWith("0x") && Int32.TryParse(this.checkSum.Substring(2), NumberStyles.HexNumber, null, out numericValue)) { return numericValue; }
-                if (Int32.TryParse(this.checkSum, out numericValue)) { return numericValue; }
-                return 0;
-            }
+            get { return ParseNumber(this.checkSum); }
+        }
+
+        /// <summary>
+        /// The rule for CheckSum and for MemoryLayoutValue.Value.
+        /// </summary>
+        internal static int ParseNumber(string text)
+        {
+            int numericValue = 0;
+            // "0x1A2B" is read as hex; anything else is read as decimal; text that parses as
+            // neither gives 0. Null text throws here.
+            if (text.StartsWith("0x") && Int32.TryParse(text.Substring(2), NumberStyles.HexNumber, null, out numericValue)) { return numericValue; }
+            if (Int32.TryParse(text, out numericValue)) { return numericValue; }
+            return 0;
         }
 
         [XmlElement("Offset", typeof(MemoryLayoutValue))]
