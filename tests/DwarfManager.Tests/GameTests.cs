@@ -33,6 +33,7 @@ namespace DwarfManager.Tests
 
         private static Process StartGame(string stamp)
         {
+            Assert.True(Process.GetProcessesByName("dwarfort").Length == 0, "A stand-in game (dwarfort) is already running: end it first, since the tests attach to the first dwarfort they find.");
             ProcessStartInfo info = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dwarfort"), stamp)
             {
                 UseShellExecute = false,
