@@ -78,9 +78,9 @@ namespace DwarfManager
             return (buff[3] << 24) + (buff[2] << 16) + (buff[1] << 8) + (buff[0] << 0);
         }
 
-        public static Int32 Int64FromBytes(byte[] buff)
+        public static Int64 Int64FromBytes(byte[] buff)
         {
-            return (buff[3] << 24) + (buff[3] << 16) + (buff[3] << 8) + (buff[3] << 0) + (buff[3] << 24) + (buff[2] << 16) + (buff[1] << 8) + (buff[0] << 0);
+            return ((Int64)buff[7] << 56) + ((Int64)buff[6] << 48) + ((Int64)buff[5] << 40) + ((Int64)buff[4] << 32) + ((Int64)buff[3] << 24) + (buff[2] << 16) + (buff[1] << 8) + (buff[0] << 0);
         }
 
         public static string StringFromBytes(byte[] value)

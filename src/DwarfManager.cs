@@ -39,8 +39,8 @@ namespace DwarfManager
             Profession prof = obj as Profession;
             if (prof != null)
             {
-                // If comparing custom professions, it's the NAME that counts
-                if (prof.CustomProfessionName.Length > 0) { return prof.CustomProfessionName == this.CustomProfessionName; }
+                // If either profession is custom, it's the NAME that counts
+                if (prof.CustomProfessionName.Length > 0 || this.CustomProfessionName.Length > 0) { return prof.CustomProfessionName == this.CustomProfessionName; }
     
                 // Return the internal object reference type from the config instead of checking exact copies.
                 return (prof.ProfessionDescription == this.ProfessionDescription);

@@ -86,7 +86,7 @@ namespace DwarfManager
             return BytesHelper.Int32FromBytes(b);
         }
 
-        public int ReadInt64(int address)
+        public long ReadInt64(int address)
         {
             byte[] b = this.ReadMemory(address, 8);
             return BytesHelper.Int64FromBytes(b);

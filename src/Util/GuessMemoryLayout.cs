@@ -44,6 +44,9 @@ namespace DwarfManager.Util {
             if (processes.Length > 0) {
                 memoryAccess = new MemoryAccess(processes[0]);
             }
+            else {
+                throw new Exception("The game is not running.");
+            }
             // Example: a base of 0x410000 gives a correction of 0x10000.
             memoryCorrection = processes[0].MainModule.BaseAddress.ToInt32() - 0x400000;
             // Reported after the correction is set, so the corrected value of this report is

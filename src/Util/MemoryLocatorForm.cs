@@ -17,7 +17,7 @@ namespace DwarfManager.Util
 
         private void buttonRun_Click(object sender, EventArgs e)
         {
-            // Only one search runs at a time. The thread clears this field when GuessAll returns.
+            // Only one search runs at a time. The thread clears this field when GuessAll ends.
             if (this.worker == null)
             {
                 this.progressBar.Minimum = 0;
@@ -34,7 +34,16 @@ namespace DwarfManager.Util
 
                     GuessMemoryLayout guess = new GuessMemoryLayout(monitor);
                     guess.ValueIdentified += guess_ValueIdentified;
-                    guess.GuessAll();
+                    try
+                    {
+                        guess.GuessAll();
+                    }
+                    catch (Exception error)
+                    {
+                        // Without a game the search stops at once and the task label says why.
+                        // A closed window ends the search at its next report, whose Invoke throws.
+                        if (!this.IsDisposed) { this.monitor_TaskChanged(error.Message); }
+                    }
 
                     this.worker = null;
                 });

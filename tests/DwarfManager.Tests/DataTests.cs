@@ -1,4 +1,8 @@
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using DwarfManager;
 using DwarfManager.Data;
 using DwarfManager.Util;
@@ -34,6 +38,23 @@ namespace DwarfManager.Tests
         {
             Assert.Equal(expected, new MemoryLayout { CheckSum = text }.NumericCheckSum);
             Assert.Equal(expected, new MemoryLayoutValue { Value = text }.NumericValue);
+        }
+
+        [Fact]
+        public void Int64FromBytesReadsAllEightBytes()
+        {
+            Assert.Equal(0x0123456789ABCDEFL, BytesHelper.Int64FromBytes(new byte[] { 0xEF, 0xCD, 0xAB, 0x89, 0x67, 0x45, 0x23, 0x01 }));
+        }
+
+        [Fact]
+        public void CustomAndStandardProfessionDifferBothWays()
+        {
+            Profession miner = new Profession { ProfessionDescription = Configuration.Instance.GetProfessionDescription(0), CustomProfessionName = "" };
+            Profession tester = new Profession { ProfessionDescription = miner.ProfessionDescription, CustomProfessionName = "Tester" };
+
+            Assert.False(tester.Equals(miner));
+            Assert.False(miner.Equals(tester));
+            Assert.True(tester.Equals(new Profession { ProfessionDescription = Configuration.Instance.GetProfessionDescription(2), CustomProfessionName = "Tester" }));
         }
 
         [Fact]
@@ -99,6 +120,21 @@ namespace DwarfManager.Tests
             Assert.Equal(1f, progress);
             monitor.EndTask();
             Assert.Equal(1f, progress);
+        }
+
+        [Fact]
+        public void LocatorRunWithoutAGameSaysSo()
+        {
+            using (MemoryLocatorForm form = new MemoryLocatorForm())
+            {
+                form.Show();
+                form.Controls.OfType<Button>().Single(b => b.Text == "Run").PerformClick();
+                Thread worker = (Thread)typeof(MemoryLocatorForm).GetField("worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                for (int i = 0; i < 500 && worker.IsAlive; i++) { Application.DoEvents(); Thread.Sleep(10); }
+
+                Assert.False(worker.IsAlive);
+                Assert.Contains(form.Controls.OfType<Label>(), label => label.Text == "The game is not running.");
+            }
         }
 
         [Fact]

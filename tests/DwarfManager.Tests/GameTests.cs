@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DwarfManager;
 using DwarfManager.Data;
@@ -112,6 +113,23 @@ namespace DwarfManager.Tests
                 Assert.Equal(new[] { layout[key] }, reported.Where(r => r.Key == key).Select(r => r.Value).Distinct());
             }
             Assert.Contains(new KeyValuePair<string, int>("CheckSum", 0x4A7D3C21), reported);
+        }
+
+        [Fact]
+        public void ClosingTheLocatorEndsItsSearch()
+        {
+            MemoryLocatorForm form = new MemoryLocatorForm();
+            form.Show();
+            form.Controls.OfType<Button>().Single(b => b.Text == "Run").PerformClick();
+            FieldInfo workerField = typeof(MemoryLocatorForm).GetField("worker", BindingFlags.NonPublic | BindingFlags.Instance);
+            Thread worker = (Thread)workerField.GetValue(form);
+            form.Controls.OfType<Button>().Single(b => b.Text == "Close").PerformClick();
+            for (int i = 0; i < 500 && worker.IsAlive; i++) { Application.DoEvents(); Thread.Sleep(10); }
+
+            Assert.True(form.IsDisposed);
+            Assert.False(worker.IsAlive);
+            // The search ended by itself, not by an exception that would end the program.
+            Assert.Null(workerField.GetValue(form));
         }
 
         [Fact]
