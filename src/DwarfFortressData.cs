@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DwarfManager.Data;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace DwarfManager
 {
@@ -112,6 +113,8 @@ namespace DwarfManager
         #endregion
 
         #region Event Handlers
+        // Exited arrives on another thread: it waits for a running Update, Commit or MarkDirty.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void process_Exited(object sender, EventArgs e)
         {
             this.Disconnect();
@@ -138,6 +141,7 @@ namespace DwarfManager
         /// A worker is counted once however often it is marked. Listeners get the new count only
         /// when it grows.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void MarkDirty(Dwarf dwarf)
         {
             if (!this.dirtyDwarfs.Contains(dwarf))
@@ -163,6 +167,7 @@ namespace DwarfManager
         /// Reconnects when there is no access or it is no longer valid. A fresh read replaces the
         /// list and discards pending changes, so unsaved edits are lost.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Update()
         {
             if (!this.HasAccess || !this.access.IsValid)
@@ -182,6 +187,7 @@ namespace DwarfManager
         /// Writes only the changed workers, then clears them. Without valid access nothing is
         /// written and the pending changes stay.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Commit()
         {
             if (this.HasAccess && this.access.IsValid)

@@ -403,6 +403,9 @@ namespace DwarfManager.Table {
                 }
                 left += column.Width;
             }
+            brush.Dispose();
+            pen.Dispose();
+            gridPen.Dispose();
         }
 
         private void DrawContent(Graphics graphics) {
@@ -424,7 +427,7 @@ namespace DwarfManager.Table {
                         graphics.FillRectangle(cellBrush, left + 1, top + 1, column.Width - 1, rowHeight - 1);
                     }
                     if (cell.CircleSize > 0) {
-                        graphics.FillRectangle(circleBrush, left + column.Width / 2 - cell.CircleSize / 2, top + rowHeight / 2 - cell.CircleSize / 2, cell.CircleSize, cell.CircleSize);
+                        graphics.FillEllipse(circleBrush, left + column.Width / 2 - cell.CircleSize / 2, top + rowHeight / 2 - cell.CircleSize / 2, cell.CircleSize, cell.CircleSize);
                     }
                     // Text must not be null.
                     if (cell.Text.Length > 0) {
@@ -444,6 +447,9 @@ namespace DwarfManager.Table {
                 graphics.DrawLine(gridPen, left, headerHeight, left, top);
                 left += column.Width;
             }
+            brush.Dispose();
+            gridPen.Dispose();
+            circleBrush.Dispose();
         }
 
         #endregion

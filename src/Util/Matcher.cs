@@ -79,6 +79,11 @@ namespace DwarfManager.Util
 				{
 					break;
 				}
+				// A lone '/' is only a separator, so the char after it is read as usual.
+				if (state == 1 && ichar != '/')
+				{
+					state = 0;
+				}
 				if (ichar == '/')
 				{
 					if (state == 0)
@@ -89,10 +94,6 @@ namespace DwarfManager.Util
 					{
 						state = 2;
 					}
-				}
-				else if (state == 1)
-				{
-					state = 0;
 				}
 				else if (state == 2)
 				{

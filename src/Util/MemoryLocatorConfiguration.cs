@@ -42,9 +42,10 @@ namespace DwarfManager.Util
         protected static void Load()
         {
             var serializer = new XmlSerializer(typeof(MemoryLocatorConfiguration));
-            Stream stream = new FileStream("MemoryLocatorConfiguration.xml", FileMode.Open);
-            MemoryLocatorConfiguration.instance = (MemoryLocatorConfiguration)serializer.Deserialize(stream);
-            stream.Close();
+            using (Stream stream = new FileStream("MemoryLocatorConfiguration.xml", FileMode.Open))
+            {
+                MemoryLocatorConfiguration.instance = (MemoryLocatorConfiguration)serializer.Deserialize(stream);
+            }
         }
 
         public static MemoryLocatorConfiguration Instance
