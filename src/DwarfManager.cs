@@ -151,9 +151,7 @@ namespace DwarfManager
             if (memoryAccess.ReadByte(ptrPEHeader + 0) != 'P' || memoryAccess.ReadByte(ptrPEHeader + 1) != 'E') { throw new Exception("PE header not valid."); }
 
             // Read TimeDateStamp from PE-Header
-            int result = memoryAccess.ReadInt32(ptrPEHeader + 4 + 4);
-
-            return result;
+            return memoryAccess.ReadInt32(ptrPEHeader + 4 + 4);
         }
 
         protected int CalculateCheckSumOld()
@@ -163,8 +161,8 @@ namespace DwarfManager
 
             byte[] startupCode = this.memoryAccess.ReadMemory(mainModuleAddress, ptrEnd - mainModuleAddress);
 
-            byte[] md5base64 = MD5.Create().ComputeHash(startupCode);
-            foreach (byte x in md5base64) { Console.Write("{0:x}", x); }
+            byte[] md5Hash = MD5.Create().ComputeHash(startupCode);
+            foreach (byte x in md5Hash) { Console.Write("{0:x}", x); }
 
             int checkSum1 = 0;
             int checkSum2 = 1;
@@ -278,12 +276,10 @@ namespace DwarfManager
 			for (int i = 0; i < 7; i++) {
 				int translationIndex = this.memoryAccess.ReadInt32(address + i * 4);
 				if (translationIndex == -1) { break; }
-				int languageIndex = this.memoryAccess.ReadShort(address + 0x1c + i * 2);
 				
                 int languagePtr = this.memoryAccess.ReadInt32(this.actualDwarfTranslationTable + translationIndex * 4);
 				
-                string part = this.memoryAccess.ReadString(languagePtr);
-                name.Append(part);
+                name.Append(this.memoryAccess.ReadString(languagePtr));
 			}
 
             string result = name.ToString();
@@ -300,7 +296,6 @@ namespace DwarfManager
 		{
 			int start = this.memoryAccess.ReadInt32(address + 0x04);
 			int end = this.memoryAccess.ReadInt32(address + 0x08);
-			int count = (end - start) / 4;
 
 			for (int ptr = start; ptr < end; ptr += 4) { yield return this.memoryAccess.ReadInt32(ptr); }
 		}
@@ -315,8 +310,7 @@ namespace DwarfManager
 				short skillId = this.memoryAccess.ReadShort(ptr);
 				short skillPts = this.memoryAccess.ReadShort(ptr + 0x02);
 				short skillLvl = this.memoryAccess.ReadShort(ptr + 0x04);
-				Skill sc = new Skill(Configuration.Instance.GetSkillDescription(skillId), skillLvl, skillPts);
-				skills.Add(sc);
+				skills.Add(new Skill(Configuration.Instance.GetSkillDescription(skillId), skillLvl, skillPts));
 			}
 			return new SkillCollection(skills);
 		}
@@ -325,8 +319,7 @@ namespace DwarfManager
 		{
 			// The 102 labor bytes are copied raw. WriteDwarf writes Labors.Data back to the same
 			// offset.
-			byte[] rawLabors = this.memoryAccess.ReadMemory(address, 102);
-			return new Labors(rawLabors);
+			return new Labors(this.memoryAccess.ReadMemory(address, 102));
 		}
 
 		protected Dwarf ReadDwarf(int address)
@@ -381,9 +374,6 @@ namespace DwarfManager
 		/// </summary>
 		protected void WriteDwarf(Dwarf dwarf)
 		{
-			int address = dwarf.Address;
-
-			int originalId = this.memoryAccess.ReadInt32(address + this.memoryLayout["Creature.ID"]);
 			this.memoryAccess.WriteString(dwarf.Address + this.memoryLayout["Creature.NickName"], dwarf.NickName);
 			this.memoryAccess.WriteString(dwarf.Address + this.memoryLayout["Creature.CustomProfession"], dwarf.Profession.CustomProfessionName);
 
