@@ -257,13 +257,12 @@ namespace DwarfManager.Util {
                 // Offsets below are measured from 32 bytes before the nickname match.
                 int nickOffset = i - 28 - 4;
                 //Offests are guessed relative to nick
-                foreach (int j in Find(nickOffset)) {
+                foreach (int creatureHead in Find(nickOffset)) {
                     try {
-                        int CreatureHead = j;
-                        foreach (int lang in Find(CreatureHead,
+                        foreach (int startPointer in Find(creatureHead,
                          this.ParseNumber(this.config.CreatureVectorLowCutoff) + memoryCorrection,
                          this.ParseNumber(this.config.CreatureVectorHighCutoff) + memoryCorrection)) {
-                            ReportAddress("Address", "CreatureVector", lang - 4);
+                            ReportAddress("Address", "CreatureVector", startPointer - 4);
                         }
                     } catch (Exception) { };
                 }
@@ -327,14 +326,14 @@ namespace DwarfManager.Util {
                                 null,
                                 null,
                                 null,
-                                (byte)0x68},
+                                0x68},
                             BytesHelper.ToBytes(addrAGroupOf)))) {
                         // Searched only within 0x3C bytes after the matched sequence.
                         foreach (int addrPtrToIndex in Find(
                             new Byte?[] {
                                 null,
-                                (byte)0x66,
-                                (byte)0x39,
+                                0x66,
+                                0x39,
                                 null}, addrPush, addrPush + 0x3C)) {
                             int addrIndex = memoryAccess.ReadInt32(addrPtrToIndex + 0x04);
                             // Values above 0x1600000 are skipped without being read.

@@ -21,8 +21,7 @@ namespace DwarfManager.Util
             if (this.worker == null)
             {
                 this.progressBar.Minimum = 0;
-                // 1000 steps match the scaling in monitor_ProgressChanged, so a progress of 0.25
-                // shows as 250.
+                // monitor_ProgressChanged scales to Maximum, so a progress of 0.25 shows as 250.
                 this.progressBar.Maximum = 1000;
                 this.progressBar.Value = 0;
 
@@ -75,7 +74,7 @@ namespace DwarfManager.Util
         {
             this.Invoke(new Action(delegate()
             {
-                this.progressBar.Value = (int)(progress * 1000);
+                this.progressBar.Value = (int)(progress * this.progressBar.Maximum);
             }));
         }
 
