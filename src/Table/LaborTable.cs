@@ -53,7 +53,7 @@ namespace DwarfManager.Table {
 
         #endregion
 
-        #region Windforms Designer generated code
+        #region Windows Form Designer generated code
 
         private void InitializeComponent() {
             this.hScrollBar1 = new System.Windows.Forms.HScrollBar();
@@ -384,7 +384,6 @@ namespace DwarfManager.Table {
             int top = headerHeight - 10;
             Brush brush = new SolidBrush(ForeColor);
             Pen pen = new Pen(ForeColor);
-            Pen gridPen = new Pen(GridColor);
             foreach (TableColumn column in VisibleColumns) {
                 if (column.DrawTilted) {
                     // Origin is the column centre, 10 pixels above the header bottom.
@@ -405,12 +404,10 @@ namespace DwarfManager.Table {
             }
             brush.Dispose();
             pen.Dispose();
-            gridPen.Dispose();
         }
 
         private void DrawContent(Graphics graphics) {
             int left = 0, top = headerHeight;
-            Rectangle clientRect = ContentArea;
             Brush brush = new SolidBrush(this.ForeColor);
             Pen gridPen = new Pen(GridColor);
             Brush circleBrush = new SolidBrush(CircleColor);
