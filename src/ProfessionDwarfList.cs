@@ -36,10 +36,8 @@ namespace DwarfManager
 		public ProfessionDwarfList(Profession profession, IList<Dwarf> dwarfs)
 		{
 			this.profession = profession;
-			this.dwarfs = new List<Dwarf>();
 			this.labors = new Labors(LaborState.Unknown);
-			// The caller's list is kept, not copied, so later Add calls append to it. The list
-			// created above is discarded.
+			// The caller's list is kept, not copied, so later Add calls append to it.
 			this.dwarfs = dwarfs;
 			foreach (Dwarf dwarf in dwarfs)
 			{
