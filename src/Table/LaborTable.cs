@@ -44,11 +44,11 @@ namespace DwarfManager.Table {
             vScrollBar1.ValueChanged += vScrollBar1_ValueChanged;
             hScrollBar1.ValueChanged += hScrollBar1_ValueChanged;
             fixedColumns.Add(new TableColumn("Name", 200));
-            int temp = vScrollBar1.Top;
+            int oldTop = vScrollBar1.Top;
             vScrollBar1.Top = headerHeight;
             // Moves the top edge to headerHeight and keeps the bottom edge in place: Top 68
             // becomes 80 and Height 490 becomes 478.
-            vScrollBar1.Height += (temp - vScrollBar1.Top);
+            vScrollBar1.Height += (oldTop - vScrollBar1.Top);
         }
 
         #endregion
@@ -315,11 +315,11 @@ namespace DwarfManager.Table {
         }
 
         private void columns_Modified() {
-            int temp = this.hScrollBar1.Left;
+            int oldLeft = this.hScrollBar1.Left;
             // Keeps the right edge in place while the bar starts after the fixed columns: Left 159
             // becomes 200 and Width 640 becomes 599.
             this.hScrollBar1.Left = FixedColumnsWidth;
-            this.hScrollBar1.Width += (temp - this.hScrollBar1.Left);
+            this.hScrollBar1.Width += (oldLeft - this.hScrollBar1.Left);
             // One scroll unit is one column.
             this.hScrollBar1.Maximum = columns.Count;
             //Update indices

@@ -276,11 +276,11 @@ namespace DwarfManager.Util {
                 // Results go into lists because CrossProduct enumerates them repeatedly. A lazy
                 // Find would rescan the whole memory on every pass.
                 for (int k = 0; k < config.SkillPatterns.Length; k++) {
-                    List<int> temp = new List<int>();
+                    List<int> found = new List<int>();
                     foreach (int j in FindPattern(config.SkillPatterns[k])) {
-                        temp.Add(j);
+                        found.Add(j);
                     }
-                    allAddresses[k] = temp;
+                    allAddresses[k] = found;
                 }
                 foreach (int j in allAddresses[0]) {
                     foreach (int k in Find(j)) {

@@ -49,15 +49,15 @@ namespace DwarfManager.Util
 		/// digits, for example '4','1' gives 0x41. A non-hex char makes Int32.Parse throw
 		/// FormatException.
 		/// </summary>
-		private ByteMatcher MakeMatcher(int i1, int i2)
+		private ByteMatcher MakeMatcher(int highChar, int lowChar)
 		{
-			if (Char.ToUpper((char)i1) != 'X')
+			if (Char.ToUpper((char)highChar) != 'X')
 			{
-				int i1b = Int32.Parse(((char)i1).ToString(),
+				int high = Int32.Parse(((char)highChar).ToString(),
+				                       System.Globalization.NumberStyles.AllowHexSpecifier);
+				int low = Int32.Parse(((char)lowChar).ToString(),
 				                      System.Globalization.NumberStyles.AllowHexSpecifier);
-				int i2b = Int32.Parse(((char)i2).ToString(),
-				                      System.Globalization.NumberStyles.AllowHexSpecifier);
-				return new ExactByteMatcher((byte)((i1b<<4)+i2b));
+				return new ExactByteMatcher((byte)((high<<4)+low));
 			}
 			return new AnyByteMatcher();
 		}
